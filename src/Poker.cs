@@ -11,38 +11,42 @@ public class Poker : MonoBehaviour {
 	public object uid;
 	public object data;
 	public object gameId;
+	public object bigBlind;
 	public virtual void Init() {
 		TweenPosition.Begin(GameObject.Find("pnlNotify"), 0f, new Vector3(-582.9998f, 285.9998f, 0f));
 		TweenAlpha.Begin(GameObject.Find("pnlNotify"), 0f, 1f);
 		UIEventListener.Get(GameObject.Find("btnNotifyBack")).onClick = delegate(GameObject go) { btnNotifyBack(); };
 	}
 	public virtual void btnNotifyBack() {
-		global::Application.LoadLevel("Welcome");
+		Application.LoadLevel("Welcome");
 	}
 	public virtual void Update() {
 	}
 	public virtual IEnumerator api(object args) {
-		this.server = global::PlayerPrefs.GetString("server");
-		this.key = global::PlayerPrefs.GetString("key");
-		this.uid = global::PlayerPrefs.GetString("uid");
+		this.server = PlayerPrefs.GetString("server");
+		this.key = PlayerPrefs.GetString("key");
+		this.uid = PlayerPrefs.GetString("uid");
 		// A missing uid reads as an empty string; a new GUID is stored so later calls reuse the
 		// same id.
 		if(string.Empty.Equals(this.uid)) {
 			this.uid = System.Guid.NewGuid().ToString();
-			global::PlayerPrefs.SetString("uid",this.uid.ToString());
+			PlayerPrefs.SetString("uid",this.uid.ToString());
 		};
-		global::Debug.Log("API => "+args+"&uid="+uid.ToString());
+		Debug.Log("API => "+args+"&uid="+uid.ToString());
 		string url = this.server.ToString() + args + "&uid=" + uid.ToString() + "&dealerKey=" + key.ToString();
-		WWW www = new global::WWW(url);
+		WWW www = new WWW(url);
 		yield return www;
 		if(www.error == null) {
 			this.data = www.text;
 		} else {
-			global::Debug.Log("WWW Error: "+www.error);
+			Debug.Log("WWW Error: "+www.error);
 			// data becomes false on failure and holds the response text on success, so callers
 			// must check its type.
 			this.data = false;
 		}
+	}
+	public virtual void setBigBlind(float amount) {
+		this.bigBlind = amount;
 	}
 	public virtual float strToFloat(string val) {
 		// Empty input yields 0 instead of going to the parser.
@@ -93,7 +97,7 @@ public class Poker : MonoBehaviour {
 						string logUrl = this.server.ToString() + "translate.php?type=interface&tl="+lang+"&t="+WWW.EscapeURL(text)+"&uid="+uid.ToString();
 						string url = logUrl+"&dealerKey="+key.ToString();
 						Debug.Log(logUrl);
-						WWW www = new global::WWW(url);
+						WWW www = new WWW(url);
 						// Labels are translated one request at a time; the loop waits for each
 						// response before moving to the next label.
 						yield return www;
@@ -133,7 +137,7 @@ public class Poker : MonoBehaviour {
 				string logUrl = this.server.ToString() + "translate.php?type=dynamic&tl="+lang+"&t="+WWW.EscapeURL(langString)+"&uid="+uid.ToString();
 				string url = logUrl+"&dealerKey="+key.ToString();
 				Debug.Log(logUrl);
-				WWW www = new global::WWW(url);
+				WWW www = new WWW(url);
 				yield return www;
 				if(www.error == null) {
 					Debug.Log("Translated: "+prefKey+" TEXT "+www.text+" FIELD "+Field);

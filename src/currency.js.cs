@@ -19,7 +19,7 @@ public class sceneWelcome : MonoBehaviour {
         StartCoroutine( poker.GetLang("CANCEL", "btnNotifyBack/StaticText") );
         UIEventListener.Get(GameObject.Find("btnRetry")).onClick = go => btnRetry();
 
-        PlayerPrefs.SetString("server", "https://cardgame.example/api2.5/");
+        PlayerPrefs.SetString("server", System.Environment.GetEnvironmentVariable("POKER_SERVER") ?? "https://cardgame.example/api2.5/");
         PlayerPrefs.SetString("panel", "https://cardgame.example/account/");
         PlayerPrefs.SetString("key", "YOUR_LOGIN_KEY");
 

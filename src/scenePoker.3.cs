@@ -367,7 +367,7 @@ public partial class scenePoker : MonoBehaviour {
 								// Before hand 5 the previous round's winner marks, community cards
 								// and highlights are cleared. This is repeated for each of the
 								// nine seats.
-								foreach(string w in winners) {
+								foreach(string w in (System.Collections.IEnumerable)winners) {
 									unmarkWinner(w);
 								}
 								winnerCount = 0; 
@@ -432,7 +432,7 @@ public partial class scenePoker : MonoBehaviour {
 							rt.duration = 0.3f;
 							rt.Play(true);
 						}
-						foreach(string n in winners) {
+						foreach(string n in (System.Collections.IEnumerable)winners) {
 						    StartCoroutine(markWinner(n));
 						}
 						// Setting this flag stops seat actions from being redrawn over the winner

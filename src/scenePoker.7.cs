@@ -363,7 +363,7 @@ IEnumerator animateStack() {
 	    	if(winPots[panelIndex]!="0") {
 	    		PayoutAction(panelIndex);
 	    	}
-		    foreach(string cardList in winCards) {
+		    foreach(string cardList in (IEnumerable)winCards) {
 			    
 			    
 			    string[] cardArray = cardList.Split(","[0]);
@@ -416,4 +416,32 @@ IEnumerator syncJackpot(object amount) {
 
 }	
 
+}
+
+public partial class scenePoker : MonoBehaviour {
+
+	internal sealed partial class PlayerActionGenerator {
+
+		internal sealed partial class PlayerActionEnumerator {
+
+			public override bool MoveNext() {
+				switch ( _state )
+				{
+					case 0:{
+						// doAction holds the action's logic; the enumerator runs it and waits.
+						return Yield(2, owner.StartCoroutine_Auto( owner.doAction( action3 , amount ) ) );
+					}
+
+					case 2:{
+						YieldDefault(1);
+						return false;
+					}
+
+					default:{
+						return false;
+					}
+				}
+			}
+		}
+	}
 }

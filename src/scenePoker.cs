@@ -54,7 +54,7 @@ public partial class scenePoker : MonoBehaviour {
 	public int points;
 	public bool levelUp;
 	public string betAction = string.Empty;
-	public object winners;
+	public object winners = new UnityScript.Lang.Array();
 	public int winnerCount;
 	public object winCards;
 	public UnityScript.Lang.Array winPots = new UnityScript.Lang.Array();
@@ -111,13 +111,13 @@ public partial class scenePoker : MonoBehaviour {
 		vBuyIn = GameObject.Find("viewBuyIn");
 		// The buy buttons are wired in reverse: btnBuyChips6 goes to btnBuyENG1, and btnBuyChips1
 		// goes to btnBuyENG6.
-		UIEventListener.Get(GameObject.Find("btnBuyChips6")).onClick = btnBuyENG1;
-		UIEventListener.Get(GameObject.Find("btnBuyChips5")).onClick = btnBuyENG2;
-		UIEventListener.Get(GameObject.Find("btnBuyChips4")).onClick = btnBuyENG3;
-		UIEventListener.Get(GameObject.Find("btnBuyChips3")).onClick = btnBuyENG4;
-		UIEventListener.Get(GameObject.Find("btnBuyChips2")).onClick = btnBuyENG5;
-		UIEventListener.Get(GameObject.Find("btnBuyChips1")).onClick = btnBuyENG6;
-		UIEventListener.Get(GameObject.Find("btnCloseBuyChips")).onClick = btnCloseBuyChips;
+		UIEventListener.Get(GameObject.Find("btnBuyChips6")).onClick = go => btnBuyENG1();
+		UIEventListener.Get(GameObject.Find("btnBuyChips5")).onClick = go => btnBuyENG2();
+		UIEventListener.Get(GameObject.Find("btnBuyChips4")).onClick = go => btnBuyENG3();
+		UIEventListener.Get(GameObject.Find("btnBuyChips3")).onClick = go => btnBuyENG4();
+		UIEventListener.Get(GameObject.Find("btnBuyChips2")).onClick = go => btnBuyENG5();
+		UIEventListener.Get(GameObject.Find("btnBuyChips1")).onClick = go => btnBuyENG6();
+		UIEventListener.Get(GameObject.Find("btnCloseBuyChips")).onClick = go => btnCloseBuyChips();
 		// The dialog is moved to its hidden position with a zero-length tween before it is
 		// deactivated, so it starts from a known place when it is shown again.
 		TweenPosition.Begin(GameObject.Find("viewBuyChips"), 0f, new Vector3(446, -517, 0));
@@ -125,9 +125,9 @@ public partial class scenePoker : MonoBehaviour {
 		// The slider's onChange drives setBuyInAmount, and it can fire for the slider's current
 		// value as soon as it is registered.
 		EventDelegate.Add(((UIProgressBar)((UISlider) GameObject.Find("sldBuyInAmount").GetComponent(typeof(UISlider)))).onChange, setBuyInAmount);
-		UIEventListener.Get(GameObject.Find("btnCloseBuyIn")).onClick = btnCloseBuyIn;
-		UIEventListener.Get(GameObject.Find("btnBuyInCancel")).onClick = btnCloseBuyIn;
-		UIEventListener.Get(GameObject.Find("btnBuyInOK")).onClick = btnBuyInOK;
+		UIEventListener.Get(GameObject.Find("btnCloseBuyIn")).onClick = go => btnCloseBuyIn();
+		UIEventListener.Get(GameObject.Find("btnBuyInCancel")).onClick = go => btnCloseBuyIn();
+		UIEventListener.Get(GameObject.Find("btnBuyInOK")).onClick = go => btnBuyInOK();
 		TweenPosition.Begin(vBuyIn, 0f, new Vector3(446, -517, 0));
 		NGUITools.SetActive(vBuyIn, false);
 		// GetString returns an empty string when no language was stored, which then replaces the
@@ -257,10 +257,10 @@ public partial class scenePoker : MonoBehaviour {
 		// The level-up and jackpot-win panels share one off-screen resting position, and both
 		// start with their alpha at 0.
 		TweenPosition.Begin(GameObject.Find("pnlLevelUp"), 0, new Vector3(-180, 73, 0));
-		UIEventListener.Get(GameObject.Find("pnlJackpot/btnJackpotLow")).onClick = btnJackpotLow;
-		UIEventListener.Get(GameObject.Find("pnlJackpot/btnJackpotMed")).onClick = btnJackpotMed;
-		UIEventListener.Get(GameObject.Find("pnlJackpot/btnJackpotHi")).onClick = btnJackpotHi;
-		UIEventListener.Get(GameObject.Find("pnlJackpotWin/btnJackpotOK")).onClick = btnJackpotOK;	
+		UIEventListener.Get(GameObject.Find("pnlJackpot/btnJackpotLow")).onClick = go => btnJackpotLow();
+		UIEventListener.Get(GameObject.Find("pnlJackpot/btnJackpotMed")).onClick = go => btnJackpotMed();
+		UIEventListener.Get(GameObject.Find("pnlJackpot/btnJackpotHi")).onClick = go => btnJackpotHi();
+		UIEventListener.Get(GameObject.Find("pnlJackpotWin/btnJackpotOK")).onClick = go => btnJackpotOK();	
 		((UIPanel) GameObject.Find("pnlJackpotWin").GetComponent(typeof(UIPanel))).alpha = 0;
 		TweenPosition.Begin(GameObject.Find("pnlJackpotWin"), 0, new Vector3(-180, 73, 0));
 		((UIPanel) GameObject.Find("pnlTable/pnlWinablePot").GetComponent(typeof(UIPanel))).alpha = 0;
@@ -292,7 +292,7 @@ public partial class scenePoker : MonoBehaviour {
 			((UIWidget) ((UISprite)playerPanel[i].transform.Find("pnlCards/cardA/win").GetComponent(typeof(UISprite)))).alpha = 0;
 			((UIWidget) ((UISprite)playerPanel[i].transform.Find("pnlCards/cardB/win").GetComponent(typeof(UISprite)))).alpha = 0;
 			((UIWidget) ((UISprite)playerPanel[i].transform.Find("imgWinner").GetComponent(typeof(UISprite)))).alpha = 0;
-			UIEventListener.Get(GameObject.Find(playerPanel[i].name + "/btnProfile")).onClick = btnProfile;
+			UIEventListener.Get(GameObject.Find(playerPanel[i].name + "/btnProfile")).onClick = go => btnProfile();
 			// ResetAction is called here, after the seat's panel and its action marker both exist,
 			// so it can reach both for seat i.
 			ResetAction(i);
