@@ -287,12 +287,10 @@ namespace UnityEngine
 			return null;
 		}
 
-		/// <summary>Types text into the input at path.</summary>
+		/// <summary>Types text into the input at path (the scene holds it even before the game reads it).</summary>
 		public static string TypeText(string path, string text)
 		{
-			GameObject go = Get(path);
-			if (go == null) return "no object " + path;
-			go.GetComponent<UIInput>().value = text;
+			GameObject.Find(path).GetComponent<UIInput>().value = text;
 			return null;
 		}
 
@@ -336,6 +334,8 @@ namespace UnityEngine
 					string what = Describe(c);
 					if (what != null) sb.Append(PathOf(go)).Append(' ').Append(what).Append(shown).Append('\n');
 				}
+				if (!go.components.Any(c => c is UIButton) && go.components.Any(c => c is UIEventListener l && (l.onClick != null || l.onPress != null)))
+					sb.Append(PathOf(go)).Append(" [button]").Append(shown).Append('\n');
 			}
 			return sb.ToString();
 		}
