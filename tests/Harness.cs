@@ -60,6 +60,7 @@ public abstract class GameTest : IDisposable
 		Environment.SetEnvironmentVariable("PLAYERPREFS", prefs);
 		Environment.SetEnvironmentVariable("LANG", "C.UTF-8");
 		EngineHost.Boot(typeof(Poker).Assembly);
+		PlayerPrefs.SetString("server", server.Address);
 	}
 
 	public void Dispose()
