@@ -582,9 +582,11 @@ public class sceneHomeLeague : MonoBehaviour
     if (PlayerPrefs.HasKey ("CashGameSeats")) {
       if (PlayerPrefs.GetInt ("CashGameSeats") == 0) {
         GameObject.Find ("btnCashGamePlayers").GetComponent<UISprite> ().spriteName = "btn9Players";
+        chkCashGameSeats = true;
       }
     } else {
       GameObject.Find ("btnCashGamePlayers").GetComponent<UISprite> ().spriteName = "btn9Players";
+      chkCashGameSeats = true;
     }
 
     GameObject.Find ("btnCashGameSpeed").GetComponent<UISprite> ().spriteName = "speedSlow";
@@ -603,9 +605,11 @@ public class sceneHomeLeague : MonoBehaviour
     if (PlayerPrefs.HasKey ("SitNGoSeats")) {
       if (PlayerPrefs.GetInt ("SitNGoSeats") == 0) {
         GameObject.Find ("btnSitNGoPlayers").GetComponent<UISprite> ().spriteName = "btn9Players";
+        chkSitNGoSeats = true;
       }
     } else {
       GameObject.Find ("btnSitNGoPlayers").GetComponent<UISprite> ().spriteName = "btn9Players";
+      chkSitNGoSeats = true;
     }
 
     GameObject.Find ("btnSitNGoSpeed").GetComponent<UISprite> ().spriteName = "speedSlow";

@@ -1,7 +1,7 @@
 // The start: stands in for the Unity player. It boots the engine stand-in, loads the first level,
 // Welcome, runs frames in real time and takes the player's commands from standard input, one a
-// line (see README.md); after each one it runs frames until nothing is on the network and prints
-// the screen.
+// line (see README.md); after each one it runs frames for a second and then until nothing is on
+// the network, and prints the screen.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -40,6 +40,7 @@ public static class Program
 			Console.WriteLine("> " + line);
 			string result = Run(line.Trim());
 			if (result != null) Console.WriteLine(result);
+			EngineHost.Wait(1f, 0f);
 			EngineHost.RunUntilIdle(0f);
 			Console.Write(EngineHost.Screen());
 			last = DateTime.UtcNow;
