@@ -154,6 +154,11 @@ public class sceneAvatar : MonoBehaviour {
 	}
 	
 	public virtual void fbLoggedIn () {
+		// A declined sign-in only hides the notice; resuming would ask for the sign-in again.
+		if(!csEngineFB.IsLoggedIn) {
+			TweenAlpha.Begin(GameObject.Find("pnlNotify"), 0.3f, 0f);
+			return;
+		}
 		fbId = PlayerPrefs.GetString("playerFBId");
 		StartCoroutine_Auto(btnAvatar("0"));
 	}

@@ -100,9 +100,10 @@ public abstract class GameTest : IDisposable
 	protected static T Get<T>(string path) { return GameObject.Find(path).GetComponent<T>(); }
 	protected static bool Shown(string path) { return EngineHost.Visible(GameObject.Find(path)); }
 
-	/// <summary>A new account made through the Login screen, leaving the game at Home.</summary>
+	/// <summary>A new account made on a new device through the Login screen, leaving the game at Home.</summary>
 	protected void SignUp(string name, string password = "pw", string email = null)
 	{
+		PlayerPrefs.DeleteKey("uid");
 		PlayerPrefs.SetString("playerLanguage", "en");
 		Load("Welcome");
 		Assert.Equal("Login", EngineHost.Level);
