@@ -193,26 +193,27 @@ public partial class scenePoker : MonoBehaviour
 
 	virtual public IEnumerator Start()
 	{
+		StartCoroutine(new InitGameRoutine(this).GetEnumerator());
 		checkLatency();
 		yield return StartCoroutine(poker.api("setup.php?pos=0"));
-		playerAction[0] = GameObject.Find("pnlTable/playerAction0");
-		playerAction[1] = GameObject.Find("pnlTable/playerAction1");
-		playerAction[2] = GameObject.Find("pnlTable/playerAction2");
-		playerAction[3] = GameObject.Find("pnlTable/playerAction3");
-		playerAction[4] = GameObject.Find("pnlTable/playerAction4");
-		playerAction[5] = GameObject.Find("pnlTable/playerAction5");
-		playerAction[6] = GameObject.Find("pnlTable/playerAction6");
-		playerAction[7] = GameObject.Find("pnlTable/playerAction7");
-		playerAction[8] = GameObject.Find("pnlTable/playerAction8");
-		playerPanel[0] = GameObject.Find("pnlTable/playerPanel0");
-		playerPanel[1] = GameObject.Find("pnlTable/playerPanel1");
-		playerPanel[2] = GameObject.Find("pnlTable/playerPanel2");
-		playerPanel[3] = GameObject.Find("pnlTable/playerPanel3");
-		playerPanel[4] = GameObject.Find("pnlTable/playerPanel4");
-		playerPanel[5] = GameObject.Find("pnlTable/playerPanel5");
-		playerPanel[6] = GameObject.Find("pnlTable/playerPanel6");
-		playerPanel[7] = GameObject.Find("pnlTable/playerPanel7");
-		playerPanel[8] = GameObject.Find("pnlTable/playerPanel8");
+		playerAction[0] = GameObject.Find("pnlTable/pnlAction0");
+		playerAction[1] = GameObject.Find("pnlTable/pnlAction1");
+		playerAction[2] = GameObject.Find("pnlTable/pnlAction2");
+		playerAction[3] = GameObject.Find("pnlTable/pnlAction3");
+		playerAction[4] = GameObject.Find("pnlTable/pnlAction4");
+		playerAction[5] = GameObject.Find("pnlTable/pnlAction5");
+		playerAction[6] = GameObject.Find("pnlTable/pnlAction6");
+		playerAction[7] = GameObject.Find("pnlTable/pnlAction7");
+		playerAction[8] = GameObject.Find("pnlTable/pnlAction8");
+		playerPanel[0] = GameObject.Find("btnSit0/pnlPlayer0");
+		playerPanel[1] = GameObject.Find("btnSit1/pnlPlayer1");
+		playerPanel[2] = GameObject.Find("btnSit2/pnlPlayer2");
+		playerPanel[3] = GameObject.Find("btnSit3/pnlPlayer3");
+		playerPanel[4] = GameObject.Find("btnSit4/pnlPlayer4");
+		playerPanel[5] = GameObject.Find("btnSit5/pnlPlayer5");
+		playerPanel[6] = GameObject.Find("btnSit6/pnlPlayer6");
+		playerPanel[7] = GameObject.Find("btnSit7/pnlPlayer7");
+		playerPanel[8] = GameObject.Find("btnSit8/pnlPlayer8");
 		JSONObject data;
 		JSONObject data2;
 		JSONObject betAmounts;
@@ -229,7 +230,7 @@ public partial class scenePoker : MonoBehaviour
 		betAmounts.SetField("betamount", "2");
 		betAmounts.SetField("type", "Raise");
 		betAmounts.SetField("c", (int) 0);
-		gameID = PlayerPrefs.GetInt("gameID");
+		gameID = strToInt(PlayerPrefs.GetString("gameID"));
 		poker.setBigBlind(PlayerPrefs.GetFloat("TABLE" + PlayerPrefs.GetInt("gameID") + "BIGBLIND"));
 		if ( useSockets) {
 			socket.On("open", TestOpen);

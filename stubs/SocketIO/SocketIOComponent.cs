@@ -32,7 +32,7 @@ namespace SocketIO
 		{
 			Uri server = new Uri(PlayerPrefs.GetString("server"));
 			client = new SocketIOClient.SocketIO(new Uri(server.Scheme + "://" + server.Host + ":" + server.Port + "/"));
-			client.OnConnected += (s, e) => EngineHost.Post(() => { connected = true; Dispatch("open", null); Flush(); });
+			client.OnConnected += (s, e) => EngineHost.Post(() => { if (destroyed) return; connected = true; Dispatch("open", null); Flush(); });
 			client.OnDisconnected += (s, reason) => EngineHost.Post(() => { connected = false; Release(); Dispatch("close", null); });
 			client.OnError += (s, error) => EngineHost.Post(() => Dispatch("error", JsonSerializer.Serialize(error)));
 			client.OnAny((name, context) =>

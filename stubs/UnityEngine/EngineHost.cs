@@ -73,7 +73,7 @@ namespace UnityEngine
 						if (!(c is Behaviour b) || b.enabled) Guard(c.EngineUpdate);
 			foreach (Coroutine c in coroutines.ToList())
 			{
-				if (c.done || (c.owner.gameObject != null && c.owner.gameObject.destroyed)) { coroutines.Remove(c); continue; }
+				if (c.done || (!ReferenceEquals(c.owner.gameObject, null) && c.owner.gameObject.destroyed)) { coroutines.Remove(c); continue; }
 				if (c.Ready()) { c.Step(); if (c.done) coroutines.Remove(c); }
 			}
 			foreach (Invocation i in invokes.ToList())
@@ -226,9 +226,20 @@ namespace UnityEngine
 			foreach (GameObject go in objects)
 				if (!go.destroyed && Matches(go.transform, parts, parts.Length - 1)) return go;
 			if (!create) return null;
-			GameObject made = new GameObject(Plain(parts[parts.Length - 1]));
-			if (parts.Length > 1) made.transform.parent = Lookup(string.Join("/", parts, 0, parts.Length - 1), true).transform;
-			return made;
+			if (parts.Length == 1) return new GameObject(Plain(parts[0]));
+			return Child(Lookup(string.Join("/", parts, 0, parts.Length - 1), true).transform, Plain(parts[parts.Length - 1]));
+		}
+
+		/// <summary>
+		/// Makes the named child the scene held under parent. An object of that name looked up
+		/// before by its name alone, and so made at the root, was this one: it moves under parent.
+		/// </summary>
+		internal static GameObject Child(Transform parent, string name)
+		{
+			GameObject go = objects.FirstOrDefault(o => !o.destroyed && o.name == name && o.transform.parent == null
+				&& o.transform != parent.root && o != SceneScript?.gameObject) ?? new GameObject(name);
+			go.transform.parent = parent;
+			return go;
 		}
 
 		static bool Matches(Transform t, string[] parts, int i)

@@ -184,7 +184,7 @@ namespace UnityEngine
 			foreach (string part in name.Split('/'))
 			{
 				Transform next = t.children.FirstOrDefault(c => !c.gameObject.destroyed && c.name == part);
-				if (next == null) next = new GameObject(part) { transform = { parent = t } }.transform;
+				if (next == null) next = EngineHost.Child(t, part).transform;
 				t = next;
 			}
 			return t;
