@@ -536,6 +536,8 @@ public partial class scenePoker : MonoBehaviour
 				jumpNow();
 			}
 			else if ( UnityBuiltins.parseInt(jdata[("response")][("gameID")].ToString()) != gameID) {
+				PlayerPrefs.SetString("gameID", jdata[("response")][("gameID")].ToString());
+				PlayerPrefs.SetString("seats", jdata[("response")][("seats")].ToString());
 				unbindSocket();
 				socket.Close();
 				Application.LoadLevel("Poker");

@@ -65,6 +65,7 @@ public partial class scenePoker : MonoBehaviour {
 						// not count.
 						if ( (GameObject.Find("pnlInfo/lblLevel").GetComponent("UILabel") as UILabel).text != rx["response"]["level"].ToString() &&  (GameObject.Find("pnlInfo/lblLevel").GetComponent("UILabel") as UILabel).text != string.Empty) levelUp = true; 
 						StartCoroutine( AnimatePoints() );
+						StartCoroutine( pointAnimation() );
 					}
 					lastPoints = points;
 
@@ -433,7 +434,7 @@ public partial class scenePoker : MonoBehaviour {
 							rt.Play(true);
 						}
 						foreach(string n in (System.Collections.IEnumerable)winners) {
-						    StartCoroutine(markWinner(n));
+						    StartCoroutine(animateWinners(n));
 						}
 						// Setting this flag stops seat actions from being redrawn over the winner
 						// display until it is cleared.

@@ -262,9 +262,7 @@ public partial class scenePoker : MonoBehaviour {
             }
             yield return new WaitForSeconds(0.01f);
         }
-        // TweenAlpha.current is only set while NGUI runs a tween callback. At this point the
-        // coroutine is resuming after a wait, so this relies on whatever value current holds then.
-        EventDelegate.Add(TweenAlpha.current.onFinished, new EventDelegate.Callback(FinishPoints));
+        // FinishPoints runs when pointAnimation's points panel has finished its flight.
     }
 
     public virtual void FinishPoints()

@@ -65,6 +65,9 @@ public abstract class GameTest : IDisposable
 
 	public void Dispose()
 	{
+		// A player left seated would hold up the shared table's next hands.
+		WWW leave = new WWW(server.Address + "sitout.php?action=leave&uid=" + PlayerPrefs.GetString("uid"));
+		SpinWait.SpinUntil(() => leave.isDone, 5000);
 		new Facebook.Unity.EP.engineFB().logout();
 		EngineHost.Boot(typeof(Poker).Assembly);
 		File.Delete(prefs);

@@ -298,10 +298,17 @@ namespace UnityEngine
 			return null;
 		}
 
-		/// <summary>Types text into the input at path (the scene holds it even before the game reads it).</summary>
+		/// <summary>
+		/// Types text into the input at path (the scene holds it even before the game reads it).
+		/// A label (an object holding one, or not named "txt...") takes the text instead: it
+		/// stands for text the scene file held.
+		/// </summary>
 		public static string TypeText(string path, string text)
 		{
-			GameObject.Find(path).GetComponent<UIInput>().value = text;
+			GameObject go = GameObject.Find(path);
+			bool label = go.components.Any(c => c is UILabel) || (!go.components.Any(c => c is UIInput) && !go.name.StartsWith("txt"));
+			if (label) go.GetComponent<UILabel>().text = text;
+			else go.GetComponent<UIInput>().value = text;
 			return null;
 		}
 

@@ -1,7 +1,8 @@
 // Stand-in for the game's PHP server: not the real server, a plain one that lets the client run.
 // It serves /api2.5/<name>.php?... over HTTP and socket.io on one port of 127.0.0.1 (setting PORT)
 // and keeps its state in memory: accounts, device uid -> player, banks, a few seeded tables with
-// seated robot players, and leagues. Every answer is worked out from the query and that state.
+// seated robot players (who call what is bet, or check), and leagues. Every answer is worked out
+// from the query and that state.
 'use strict';
 const http = require('http');
 const { Server } = require('socket.io');
@@ -10,6 +11,7 @@ const PORT = Number(process.env.PORT || 8080);
 const START_BANK = 250000;
 const ITEMS = { eng1: 50000, eng2: 150000, eng3: 400000, eng4: 1000000, eng5: 2500000, eng6: 7500000 };
 const JACKPOT_COST = { low: 1000, med: 5000, hi: 10000 };
+const ROBOT_TURN = 600;
 const RANKS = ['2', '3', '4', '5', '6', '7', '8', '9', '10', 'J', 'Q', 'K', 'A'];
 const SUITS = ['S', 'H', 'D', 'C'];
 const RANK_NAMES = { 2: 'Twos', 3: 'Threes', 4: 'Fours', 5: 'Fives', 6: 'Sixes', 7: 'Sevens', 8: 'Eights', 9: 'Nines', 10: 'Tens', 11: 'Jacks', 12: 'Queens', 13: 'Kings', 14: 'Aces' };
@@ -319,20 +321,22 @@ function startRound(t) {
   t.dealer = seated[(seated.indexOf(t.dealer) + 1) % seated.length] ?? seated[0];
   const after = k => seated[(seated.indexOf(t.dealer) + k) % seated.length];
   put(t, after(1), t.sb); put(t, after(2), t.bb);
+  t.lead = after(2);
   t.hand = 3; t.text = 'New hand, blinds ' + money(t.sb) + '/' + money(t.bb); t.sfx = 'shuffle';
   t.next = Date.now() + 800;
 }
 
+/** The first seat after the lead that still has to act this street. */
 function nextToAct(t) {
-  return humans(t).find(i => !t.seat[i].folded && t.seat[i].stack > 0 && (!t.seat[i].acted || t.seat[i].bet < t.streetBet));
+  for (let k = 1; k <= t.seats; k++) {
+    const i = (t.lead + k) % t.seats, s = t.seat[i];
+    if (s && !s.folded && s.stack > 0 && (!s.acted || s.bet < t.streetBet)) return i;
+  }
 }
 
-/** Robots call whatever is bet; then the street ends or the next person is to act. */
+/** The next seat is to act, or the street ends and the next is dealt, or the hand ends. */
 function advance(t) {
-  for (const i of inHand(t)) if (named(t.seat[i].name).robot && t.seat[i].bet < t.streetBet) {
-    put(t, i, t.streetBet - t.seat[i].bet); t.seat[i].action = 'call';
-  }
-  if (inHand(t).length < 2) return showdown(t);
+  if (inHand(t).length < 2 || !inHand(t).some(i => !named(t.seat[i].name).robot)) return showdown(t);
   const who = nextToAct(t);
   if (who !== undefined) { t.toAct = who; t.turnStart = Date.now(); return; }
   if (t.hand >= 10) return showdown(t);
@@ -340,7 +344,7 @@ function advance(t) {
   const deal = t.hand === 6 ? 3 : 1;
   for (let n = 0; n < deal; n++) t.board.push(t.deck.pop());
   t.text = { 6: 'The flop', 8: 'The turn', 10: 'The river' }[t.hand]; t.sfx = 'deal2';
-  t.streetBet = 0;
+  t.streetBet = 0; t.lead = t.dealer;
   for (const i of inHand(t)) Object.assign(t.seat[i], { bet: 0, acted: false });
   advance(t);
 }
@@ -367,28 +371,34 @@ function showdown(t) {
   t.hand = 14; t.toAct = -1; t.sfx = 'collectchips'; t.next = Date.now() + 2500;
 }
 
+/** Robots take a moment, then call what is bet or check. */
 function tick(t) {
   if (t.hand === 0 || (t.hand < 5 && !humans(t).length)) { if (humans(t).length) startRound(t); return; }
+  const robot = t.toAct >= 0 && named(t.seat[t.toAct].name).robot;
+  if (robot && Date.now() - t.turnStart >= ROBOT_TURN) act(t, t.toAct, { action: t.streetBet > t.seat[t.toAct].bet ? 'call' : 'check' });
   if (Date.now() < t.next) return;
-  if (t.hand === 3) { t.hand = 5; t.text = 'Your move'; t.sfx = ''; advance(t); }
+  if (t.hand === 3) { t.hand = 5; t.text = 'Cards are dealt'; t.sfx = ''; advance(t); }
   else if (t.hand === 14) { t.hand = 15; t.next = Date.now() + 800; }
   else if (t.hand === 15) startRound(t);
 }
 setInterval(() => tables.forEach(tick), 100).unref();
 
 function move(t, p, q) {
-  const i = seatOf(t, p.name), s = t.seat[i];
-  if (i !== t.toAct || s.folded || t.hand < 5 || t.hand > 12) return;
-  const owed = t.streetBet - s.bet;
+  const i = seatOf(t, p.name);
+  if (i === t.toAct && t.hand >= 5 && t.hand <= 12) act(t, i, q);
+}
+
+function act(t, i, q) {
+  const s = t.seat[i], owed = t.streetBet - s.bet;
   if (q.action === 'fold') { s.folded = true; s.action = 'fold'; t.sfx = 'fold'; }
   else if (q.action === 'check' && owed <= 0) { s.action = 'check'; t.sfx = 'check'; }
   else if (q.action === 'bet') {
     const before = t.streetBet, chips = put(t, i, Math.max(Number(q.betamount) || 0, owed));
     s.action = s.stack === 0 ? 'allin' : t.streetBet > before ? (before > 0 ? 'raise' : 'bet') : 'call';
     if (t.streetBet > before) for (const k of inHand(t)) if (k !== i) t.seat[k].acted = false;
-    t.sfx = s.action; t.text = p.name + ' ' + (s.action === 'allin' ? 'is all in' : s.action + 's ' + money(chips));
+    t.sfx = s.action; t.text = s.name + ' ' + (s.action === 'allin' ? 'is all in' : s.action + 's ' + money(chips));
   } else { put(t, i, owed); s.action = s.stack === 0 ? 'allin' : 'call'; t.sfx = 'call'; }
-  if (q.action !== 'bet') t.text = p.name + ' ' + { fold: 'folds', check: 'checks', call: 'calls', allin: 'is all in' }[s.action];
+  if (q.action !== 'bet') t.text = s.name + ' ' + { fold: 'folds', check: 'checks', call: 'calls', allin: 'is all in' }[s.action];
   s.acted = true;
   t.toAct = -1;
   advance(t);
@@ -433,7 +443,7 @@ function snapshot(q) {
     jackpotWin: t.hand >= 14 ? t.jackpotWin : '', jackpotKey: t.jackpotKey, cards4a: '', cards4b: '' };
   for (let n = 0; n < 5; n++) {
     const w = t.hand >= 14 ? t.winners[n] : undefined;
-    r['winner' + (n + 1)] = w ? w.cards.join(',') : '';
+    r['winner' + (n + 1)] = w ? t.seat[w.seat].name : '';
     r['win' + (n + 1)] = w ? w.cards.join(',') : '';
     r['winType' + (n + 1)] = w ? w.type : '';
     r['tablecards' + n] = t.board[n] || 'na';
