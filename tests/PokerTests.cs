@@ -64,7 +64,7 @@ public class PokerTests : GameTest
 		Assert.Equal("$100,000", Text("sldBuyInAmount/Static"));
 		Assert.Equal(4, Table.myPos);
 		Assert.True(Get<UIButton>("btnChat").isEnabled);
-		Until(() => Text("lblStatus") != "" && Text("btnSit4/pnlPlayer4/lblBank").StartsWith("$9"), "the stack drawn");
+		Until(() => Text("lblStatus") != "" && Text("btnSit4/pnlPlayer4/lblBank") == Table.CurrencyFormat(Table.mypot), "the stack drawn");
 	}
 
 	[Fact]
@@ -144,13 +144,16 @@ public class PokerTests : GameTest
 		Assert.Matches(" (wins|split) \\$", Text("pnlTable/pnlWinner/Label"));
 		Until(() => Table.hand == 5, "the next round");
 
-		while (Get<UISprite>("pnlControls/pnlWaiting/btnAutoFold").spriteName == "btnAutoFoldOff")
+		string[] panels = { "pnlCallAction", "pnlCheckAction" };
+		while (Table.myAction != "fold")
 		{
-			Until(() => Shown("pnlControls/pnlWaiting") || Table.activePlayerName == me, "a turn");
+			bool armed = Get<UISprite>("pnlControls/pnlWaiting/btnAutoFold").spriteName == "btnAutoFold";
+			Until(() => Table.myAction == "fold" || (!armed && Shown("pnlControls/pnlWaiting"))
+				|| (Table.activePlayerName == me && panels.Any(p => Get<UIPanel>(p).alpha >= 1f)), "a turn", 60);
+			if (Table.myAction == "fold") break;
 			if (Table.activePlayerName == me) Click(Turn() == "pnlCheckAction" ? "btnCheck" : "btnCall");
 			else Click("pnlControls/pnlWaiting/btnAutoFold");
 		}
-		Until(() => Table.myAction == "fold", "the armed fold acts");
 		Assert.Equal(1f, Get<UISprite>("btnSit4/pnlPlayer4/imgFold").alpha);
 
 		Click("btnChat");
@@ -176,5 +179,223 @@ public class PokerTests : GameTest
 		Until(() => Text("lblTableName") == "River Bend", "the next table");
 		Assert.Equal("101,", PlayerPrefs.GetString("JumpedTables"));
 		Assert.Equal(102, Table.gameID);
+	}
+
+	/// <summary>A table whose snapshots are held (a later-timed one was applied) so its state can be set.</summary>
+	JsonData Held()
+	{
+		OpenTable();
+		JsonData snapshot = Snapshot();
+		Feed(snapshot);
+		return snapshot;
+	}
+
+	string TurnPanel(float mypot, float tablebet, float playerbet, float mraise, float winpot, int hand)
+	{
+		foreach (string p in new[] { "pnlCallAction", "pnlCheckAction", "pnlAllinAction", "pnlBetAction" })
+		{
+			Get<TweenAlpha>(p).enabled = false;
+			Get<UIPanel>(p).alpha = 0;
+		}
+		Table.stopTimer(GameObject.Find("pnlPlayer4"));
+		Table.myUsername = Table.activePlayerName = "me";
+		Table.activePlayer = 4;
+		Table.playerActive = -1;
+		Table.activePlayerPanel = "pnlPlayer4";
+		Table.timeLastAction = 0;
+		Table.mypot = mypot; Table.tablebet = tablebet; Table.playerbet = playerbet;
+		Table.mraise = mraise; Table.winpot = winpot; Table.hand = hand;
+		Table.StartCoroutine(Table.startTimer());
+		EngineHost.Wait(0.5f);
+		return new[] { "pnlCallAction", "pnlCheckAction", "pnlAllinAction" }.FirstOrDefault(p => Get<UIPanel>(p).alpha >= 1f);
+	}
+
+	[Fact]
+	public void TheTurnShowsAllInCallOrCheckByStackAndBets()
+	{
+		Held();
+		Assert.Null(TurnPanel(0, 1000, 0, 2000, 3000, 6));
+		Assert.Equal("pnlAllinAction", TurnPanel(500, 1000, 0, 2000, 3000, 6));
+		Assert.Equal("$500", Text("pnlAllinAction/btnAllin/Label"));
+		Assert.Equal("pnlCallAction", TurnPanel(50000, 1000, 500, 2000, 3000, 6));
+		Assert.Equal("$500", Text("pnlCallAction/btnCall/Label"));
+		Assert.Equal("pnlCheckAction", TurnPanel(50000, 0, 0, 2000, 3000, 6));
+		Assert.Equal("pnlCallAction", TurnPanel(50000, 0, 0, 2000, 3000, 5));
+		Assert.Equal("pnlCheckAction", TurnPanel(50000, 0, 0, 0, 3000, 5));
+		Assert.Equal("pnlCallAction", TurnPanel(50000, 1000, 0, 0, 500, 6));
+	}
+
+	[Fact]
+	public void BetFromSliderAboveMinimumRaiseOrBigBlind()
+	{
+		Held();
+		Table.mypot = 1000; Table.mraise = 200; Table.bigBlind = 100;
+		Assert.Null(EngineHost.Set("sldBetAmount", "0.5"));
+		Assert.Equal("$400", Text("sldBetAmount/Label"));
+		Assert.Null(EngineHost.Set("sldBetAmount", "1"));
+		Assert.Equal(1000f, Table.myBetAmount);
+		Table.mraise = 0;
+		Assert.Null(EngineHost.Set("sldBetAmount", "0.5"));
+		Assert.Equal("$325", Text("sldBetAmount/Label"));
+		Table.mraise = 2000;
+		Assert.Null(EngineHost.Set("sldBetAmount", "0.1"));
+		Assert.Equal("$1,000", Text("sldBetAmount/Label"));
+	}
+
+	string AutoAction(float callamount, float autoCall, params string[] armed)
+	{
+		Table.resetWaitControls();
+		foreach (string sprite in armed)
+			Get<UISprite>("pnlControls/pnlWaiting/" + (sprite == "btnAutoCheck" ? "btnAutoCall" : sprite)).spriteName = sprite;
+		Table.usr.SetField("playerMove", "");
+		Table.callamount = callamount;
+		Table.autoCall = autoCall;
+		Table.showControls("pnlCallAction");
+		string move = JsonMapper.ToObject(Table.usr.ToString())["playerMove"].ToString();
+		return move == "" ? null : move.Replace("&action=", "");
+	}
+
+	[Fact]
+	public void AutoActionsArmOneAtATimeAndActInPriorityOrder()
+	{
+		Held();
+		Table.mypot = 50000;
+		Click("pnlControls/pnlWaiting/btnAutoFold");
+		Click("pnlControls/pnlWaiting/btnAutoCallAny");
+		Assert.Equal("btnAutoFoldOff", Get<UISprite>("pnlControls/pnlWaiting/btnAutoFold").spriteName);
+		Assert.Equal("btnAutoCallAny", Get<UISprite>("pnlControls/pnlWaiting/btnAutoCallAny").spriteName);
+
+		Assert.Equal("fold", AutoAction(500, 0, "btnAutoFold", "btnAutoCallAny"));
+		Assert.Equal("call", AutoAction(500, 500, "btnAutoCall"));
+		Assert.Null(AutoAction(800, 500, "btnAutoCall"));
+		Assert.Equal("check", AutoAction(0, 0, "btnAutoCheck"));
+		Assert.Equal("call", AutoAction(500, 0, "btnAutoCallAny", "btnAutoCheckFold"));
+		Assert.Equal("check", AutoAction(0, 0, "btnAutoCallAny"));
+		Assert.Equal("check", AutoAction(0, 0, "btnAutoCheckFold"));
+		Assert.Equal("fold", AutoAction(500, 0, "btnAutoCheckFold"));
+		Assert.Null(AutoAction(500, 0));
+	}
+
+	[Fact]
+	public void RepeatedSoundsAndSpeechAreSuppressed()
+	{
+		Held();
+		System.IO.TextWriter before = System.Console.Error;
+		System.IO.StringWriter log = new System.IO.StringWriter();
+		System.Console.SetError(log);
+		try
+		{
+			Table.serialNumber = Table.lastSerialNumber = "Rosa calls";
+			Table.PlaySoundFile("fold");
+			Table.lastSerialNumber = "Milo checks";
+			Table.PlaySoundFile("allin");
+			Get<UIToggle>("chkVoice").value = true;
+			Table.lastStatus = "";
+			Table.timeLastStatus = 0;
+			Table.TextToSpeech("Ann folds");
+			Table.TextToSpeech("Bob calls");
+			Table.timeLastStatus = System.DateTime.Now.AddSeconds(-4).Ticks;
+			Table.TextToSpeech("Bob calls");
+			Table.TextToSpeech("Cy checks");
+			Table.timeLastStatus = System.DateTime.Now.AddSeconds(-4).Ticks;
+			Get<UIToggle>("chkVoice").value = false;
+			Table.TextToSpeech("Dee bets");
+		}
+		finally { System.Console.SetError(before); }
+		string said = log.ToString();
+		Assert.DoesNotContain("Playing Sound fold", said);
+		Assert.Contains("Playing Sound allin", said);
+		Assert.Contains("Playing Sound shock1", said);
+		Assert.Contains("TTS says: Ann folds", said);
+		Assert.DoesNotContain("TTS says: Bob calls", said);
+		Assert.Contains("TTS says: Cy checks", said);
+		Assert.DoesNotContain("TTS says: Dee bets", said);
+		Assert.Equal(1, PlayerPrefs.GetInt("Voice"));
+	}
+
+	[Fact]
+	public void JackpotAnswersLevelUpAndJackpotWinPanels()
+	{
+		JsonData snapshot = Held();
+		foreach (string tier in new[] { "Low", "Med", "Hi" })
+			Get<UISprite>("pnlJackpot/btnJackpot" + tier).spriteName = "buttonCheckSmallOff";
+		Click("pnlJackpot/btnJackpotHi");
+		Assert.Equal("You must be seated to enter Jackpot.", Text("pnlJackpot/lblJackpot"));
+		Assert.Equal("buttonCheckSmallOff", Get<UISprite>("pnlJackpot/btnJackpotHi").spriteName);
+		Get<UISprite>("pnlJackpot/btnJackpotMed").spriteName = "buttonCheckSmallOn";
+		Table.jackpotResponse("1");
+		Assert.Equal("buttonCheckSmallOn", Get<UISprite>("pnlJackpot/btnJackpotMed").spriteName);
+		Table.jackpotResponse("0");
+		Assert.Equal("You don't have enough in your bank.", Text("pnlJackpot/lblJackpot"));
+		Assert.Equal("buttonCheckSmallOff", Get<UISprite>("pnlJackpot/btnJackpotMed").spriteName);
+
+		snapshot["response"]["points"] = "100";
+		snapshot["response"]["level"] = "Level 3";
+		Feed(snapshot);
+		snapshot["response"]["points"] = "150";
+		snapshot["response"]["level"] = "Level 4";
+		Feed(snapshot);
+		Assert.Equal("+50 points", Text("pnlPoints/lblPoints"));
+		EngineHost.Wait(4f);
+		Assert.True(Shown("pnlLevelUp"));
+		Assert.Equal("Level 4", Text("pnlLevelUp/lblDetails"));
+		Click("btnLevelUp");
+		EngineHost.Wait(0.5f);
+		Assert.False(Shown("pnlLevelUp"));
+
+		snapshot["response"]["hand"] = "14";
+		snapshot["response"]["winner1"] = "Rosa";
+		snapshot["response"]["jackpotWin"] = "25000";
+		snapshot["response"]["jackpotKey"] = "Rosa: Three Kings";
+		Feed(snapshot);
+		EngineHost.Wait(0.5f);
+		Assert.True(Shown("pnlJackpotWin"));
+		Assert.Equal("$25,000", Text("pnlJackpotWin/lblTitle"));
+		Click("pnlJackpotWin/btnJackpotOK");
+		EngineHost.Wait(0.5f);
+		Assert.False(Shown("pnlJackpotWin"));
+	}
+
+	[Fact]
+	public void MenuStandsUpAndLeavesAndASeatOpensItsPlayersProfile()
+	{
+		OpenTable();
+		Sit();
+		Click("btnBack");
+		EngineHost.Wait(0.6f);
+		Assert.True(Shown("wdgMenu/pnlMenu"));
+		Assert.Equal(822, Get<UIWidget>("wdgMenu").height);
+		Click("btnCancelBack");
+		EngineHost.Wait(0.6f);
+		Assert.False(Shown("wdgMenu/pnlMenu"));
+		Click("btnStandUp");
+		Until(() => Table.myPos == -1 && Text("btnSit4/pnlPlayer4/lblName") == "Loading", "standing up");
+
+		int rosa = Enumerable.Range(0, 9).First(i => Text("btnSit" + i + "/pnlPlayer" + i + "/lblName") == "Rosa");
+		Click("btnSit" + rosa);
+		Assert.Equal(0f, Get<UITexture>("btnSit" + rosa + "/pnlPlayer" + rosa + "/imgAvatar").alpha);
+		Assert.True(Get<UIButton>("btnSit" + rosa + "/pnlPlayer" + rosa + "/btnProfile").isEnabled);
+		Click("btnSit" + rosa + "/pnlPlayer" + rosa + "/btnProfile");
+		Assert.Equal("Profile", EngineHost.Level);
+		Assert.Equal("Rosa", Text("StaticPlayerName"));
+		Click("btnBack");
+		Until(() => EngineHost.Level == "Poker" && Text("lblTableName") == "Lucky Seven", "back at the table");
+
+		Assert.Null(EngineHost.Set("chkVibrate", "false"));
+		Assert.Equal(1, PlayerPrefs.GetInt("Vibrate"));
+		Click("btnBack");
+		Click("btnBackNow");
+		Until(() => EngineHost.Level == "Home", "Home");
+		Load("Poker");
+		Assert.False(Get<UIToggle>("chkVibrate").value);
+	}
+
+	[Fact]
+	public void LostConnectionRetriesThenGoesToError()
+	{
+		OpenTable();
+		PlayerPrefs.SetString("server", "http://127.0.0.1:9/api2.5/");
+		Load("Poker");
+		Until(() => EngineHost.Level == "Error", "the error screen", 60);
 	}
 }
