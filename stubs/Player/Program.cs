@@ -55,8 +55,11 @@ public static class Program
 		{
 			case "click": return EngineHost.Click(rest);
 			case "type":
-				int cut = rest.IndexOf(' ');
-				return cut < 0 ? EngineHost.TypeText(rest, string.Empty) : EngineHost.TypeText(rest.Substring(0, cut), rest.Substring(cut + 1));
+				// A path holding spaces is quoted: type "btnText (3)/Label" Nice hand!
+				int cut = rest.StartsWith("\"") ? rest.IndexOf('"', 1) + 1 : rest.IndexOf(' ');
+				if (cut <= 0) cut = rest.Length;
+				string path = rest.Substring(0, cut).Trim('"');
+				return EngineHost.TypeText(path, cut < rest.Length ? rest.Substring(cut + 1) : string.Empty);
 			case "set":
 				int space = rest.LastIndexOf(' ');
 				return space < 0 ? "usage: set PATH VALUE" : EngineHost.Set(rest.Substring(0, space), rest.Substring(space + 1));
