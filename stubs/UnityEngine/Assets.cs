@@ -52,10 +52,10 @@ namespace UnityEngine
 	public class ParticleSystem : Component
 	{
 		public float startSize = 1f;
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = true; }
-		public void Play(bool withChildren) { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		// Nothing is drawn here, so the effects have nothing to show.
+		public void Play() { }
+		public void Play(bool withChildren) { }
+		public void Stop() { }
 	}
 
 	public class Collider : Component

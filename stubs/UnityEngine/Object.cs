@@ -166,7 +166,6 @@ namespace UnityEngine
 			}
 		}
 		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
-		public int childCount { get { return children.Count; } }
 
 		/// <summary>World position: the parent's plus the local offset (no scale or rotation).</summary>
 		public Vector3 position

@@ -33,7 +33,6 @@ namespace UnityEngine
 	{
 		/// <summary>Loads the level at the end of the frame (see EngineHost).</summary>
 		public static void LoadLevel(string name) { EngineHost.LoadLevel(name); }
-		public static string loadedLevelName { get { return EngineHost.Level; } }
 		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 		public static bool isWebPlayer { get { return false; } }
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }

@@ -19,7 +19,6 @@ namespace UnityScript.Lang
 		public Array() { items = new List<object>(); }
 		public Array(params object[] items) { this.items = new List<object>(items); }
 		public object this[int index] { get { return items[index]; } set { items[index] = value; } }
-		public int length { get { return items.Count; } }
 		public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
 	}
 
