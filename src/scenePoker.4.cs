@@ -231,31 +231,33 @@ public partial class scenePoker : MonoBehaviour {
     public virtual IEnumerator AnimatePoints()
     {
         yield return new WaitForSeconds(2.6f);
-        // Runs only after a 2.6 s pause, then counts mypot down one step per loop with about 10 ms
-        // between steps, redrawing both pot labels each time.
-        while (mypot > 0) {
+        // Runs only after a 2.6 s pause, then counts a copy of mypot down one step per loop with
+        // about 10 ms between steps, redrawing both pot labels each time. mypot itself stays the
+        // stack that the table bets with.
+        float countdown = mypot;
+        while (countdown > 0) {
             ((UILabel)GameObject.Find("pnlInfo/lblMyPot").GetComponent(typeof(UILabel))).text = "";
             serialNumber = "whoosh";
             PlaySoundFile(serialNumber);
-            // Steps get smaller as mypot falls: 1000 at a time above 1000, then a tenth of what is
+            // Steps get smaller as the count falls: 1000 at a time above 1000, then a tenth of what is
             // left, then 1 at a time at 10 or below. Example: 2500 goes to 1500, then 500, then
             // 450 (500 - 50), then 405 (450 - 45), and so on down to 10, then 9, 8, ... 0.
-            if (mypot > 1000) {
-                mypot -= 1000;
+            if (countdown > 1000) {
+                countdown -= 1000;
             } else {
-                if (mypot > 10) {
+                if (countdown > 10) {
                     // Rounding keeps the tenth-step from stalling: 11 - 1.1 = 9.9 rounds to 10,
                     // and the next pass takes the 1-step branch.
-                    mypot = Mathf.RoundToInt(mypot - (mypot / 10.0f));
+                    countdown = Mathf.RoundToInt(countdown - (countdown / 10.0f));
                 } else {
-                    mypot -= 1;
+                    countdown -= 1;
                 }
             }
             ((UILabel)GameObject.Find("pnlInfo/lblPot").GetComponent(typeof(UILabel))).text = string.Empty + winpot;
-            ((UILabel)GameObject.Find("pnlInfo/lblMyPot").GetComponent(typeof(UILabel))).text = string.Empty + mypot;
+            ((UILabel)GameObject.Find("pnlInfo/lblMyPot").GetComponent(typeof(UILabel))).text = string.Empty + countdown;
             // The pot chip objects are destroyed only once the count reaches zero, so they stay on
             // the table while the count runs.
-            if (mypot <= 0) {
+            if (countdown <= 0) {
                 foreach (Transform t in GameObject.Find("pnlTable/PotChips").gameObject.transform) {
                     GameObject.Destroy(t.gameObject);
                 }

@@ -156,6 +156,13 @@ public class PokerTests : GameTest
 		}
 		Assert.Equal(1f, Get<UISprite>("btnSit4/pnlPlayer4/imgFold").alpha);
 
+		// The points changed at that round's end; the bet slider's top still bets the whole stack shown.
+		Click(Turn() == "pnlCheckAction" ? "btnBet" : "btnRaise");
+		Assert.Null(EngineHost.Set("sldBetAmount", "1"));
+		Assert.Equal(Text("btnSit4/pnlPlayer4/lblBank"), Text("sldBetAmount/Label"));
+		Click("btnBetConfirm");
+		Until(() => Table.myAction == "allin", "my all-in");
+
 		Click("btnChat");
 		Assert.True(Shown("wdgChat/pnlChat"));
 		Type("btnText (3)/Label", "Nice hand!");
