@@ -142,6 +142,8 @@ public class PokerTests : GameTest
 		Click("btnCheck");
 		Until(() => Shown("pnlTable/pnlWinner"), "the winner");
 		Assert.Matches(" (wins|split) \\$", Text("pnlTable/pnlWinner/Label"));
+		string[] blinds = { "smallblind", "bigblind" };
+		Until(() => blinds.All(b => Enumerable.Range(0, 9).Any(i => Get<UISprite>("pnlTable/pnlAction" + i + "/imgAction").spriteName == b)), "both blinds");
 		Until(() => Table.hand == 5, "the next round");
 
 		string[] panels = { "pnlCallAction", "pnlCheckAction" };

@@ -30,6 +30,7 @@ const leagues = [
   { id: 3, venueId: 13, title: 'Night Owls', type: 'Daily', info: 'Late tables, every night.', fee: 10000, award: '$500,000 to the winner', points: 300, minLevel: 2 },
 ];
 const tables = [];
+let rounds = 0;
 
 function money(n) { return '$' + Math.round(n).toLocaleString('en-US'); }
 function level(p) { return 1 + Math.floor(p.points / 50); }
@@ -248,9 +249,10 @@ const api = {
     if (!p || !tableOf(p)) return '';
     if (q.amount === 'none') { p.jackpot = ''; return '1'; }
     const cost = JACKPOT_COST[q.amount];
+    if (cost && p.jackpot && p.jackpotRound === tableOf(p).round) return '1';
     if (!cost || p.bank < cost) return '0';
     p.bank -= cost;
-    p.jackpot = q.amount;
+    p.jackpot = q.amount; p.jackpotRound = tableOf(p).round;
     tableOf(p).payout += cost;
     return '1';
   },
@@ -320,8 +322,8 @@ function startRound(t) {
   }
   t.dealer = seated[(seated.indexOf(t.dealer) + 1) % seated.length] ?? seated[0];
   const after = k => seated[(seated.indexOf(t.dealer) + k) % seated.length];
-  put(t, after(1), t.sb); put(t, after(2), t.bb);
-  t.lead = after(2);
+  put(t, after(1), t.sb);
+  t.lead = after(2); t.round = ++rounds;
   t.hand = 3; t.text = 'New hand, blinds ' + money(t.sb) + '/' + money(t.bb); t.sfx = 'shuffle';
   t.next = Date.now() + 800;
 }
@@ -377,7 +379,8 @@ function tick(t) {
   const robot = t.toAct >= 0 && named(t.seat[t.toAct].name).robot;
   if (robot && Date.now() - t.turnStart >= ROBOT_TURN) act(t, t.toAct, { action: t.streetBet > t.seat[t.toAct].bet ? 'call' : 'check' });
   if (Date.now() < t.next) return;
-  if (t.hand === 3) { t.hand = 5; t.text = 'Cards are dealt'; t.sfx = ''; advance(t); }
+  if (t.hand === 3) { if (t.seat[t.lead]) put(t, t.lead, t.bb); t.hand = 4; t.next = Date.now() + 800; }
+  else if (t.hand === 4) { t.hand = 5; t.text = 'Cards are dealt'; t.sfx = ''; advance(t); }
   else if (t.hand === 14) { t.hand = 15; t.next = Date.now() + 800; }
   else if (t.hand === 15) startRound(t);
 }
