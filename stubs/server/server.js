@@ -245,15 +245,15 @@ const api = {
     return 'ok';
   },
   'buy_jackpot.php'(q) {
-    const p = current(q);
-    if (!p || !tableOf(p)) return '';
+    const p = current(q), t = tableOf(p);
+    if (!t) return '';
     if (q.amount === 'none') { p.jackpot = ''; return '1'; }
     const cost = JACKPOT_COST[q.amount];
-    if (cost && p.jackpot && p.jackpotRound === tableOf(p).round) return '1';
+    if (cost && p.jackpot && p.jackpotRound === t.round) return '1';
     if (!cost || p.bank < cost) return '0';
     p.bank -= cost;
-    p.jackpot = q.amount; p.jackpotRound = tableOf(p).round;
-    tableOf(p).payout += cost;
+    p.jackpot = q.amount; p.jackpotRound = t.round;
+    t.payout += cost;
     return '1';
   },
 };
