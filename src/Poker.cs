@@ -22,7 +22,8 @@ public class Poker : MonoBehaviour {
 	}
 	public virtual void Update() {
 	}
-	public virtual IEnumerator api(object args) {
+	// A form's fields (a password) go in the POST body, so they stay out of the URL and its logs.
+	public virtual IEnumerator api(object args, WWWForm form = null) {
 		this.server = PlayerPrefs.GetString("server");
 		this.key = PlayerPrefs.GetString("key");
 		this.uid = PlayerPrefs.GetString("uid");
@@ -34,7 +35,7 @@ public class Poker : MonoBehaviour {
 		};
 		Debug.Log("API => "+args+"&uid="+uid.ToString());
 		string url = this.server.ToString() + args + "&uid=" + uid.ToString() + "&dealerKey=" + key.ToString();
-		WWW www = new WWW(url);
+		WWW www = (form == null) ? new WWW(url) : new WWW(url, form);
 		yield return www;
 		if(www.error == null) {
 			this.data = www.text;

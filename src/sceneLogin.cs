@@ -135,14 +135,15 @@ public class sceneLogin : MonoBehaviour
 		public IEnumerator LoginWithFB ()
 		{
 
+				WWWForm form = new WWWForm ();
+				form.AddField ("pas", fbId);
 				yield return StartCoroutine (poker.api (
 						"login.php?action=login&usr=" + fbUsername + 
-						"&pas=" + fbId +
 						"&facebookId=" + fbId +
 						"&deviceName=" + WWW.EscapeURL (SystemInfo.deviceName) +
 						"&deviceModel=" + WWW.EscapeURL (SystemInfo.deviceModel) + 
 						"&deviceOp=" + WWW.EscapeURL (SystemInfo.operatingSystem)
-				));
+				, form));
 				OnRequestFinished (poker.data);
 		}
 
@@ -251,13 +252,14 @@ public class sceneLogin : MonoBehaviour
 				string username = GameObject.Find ("txtLoginUsername").GetComponent<UIInput> ().value;
 				string password = GameObject.Find ("txtLoginPassword").GetComponent<UIInput> ().value;
     
+				WWWForm form = new WWWForm ();
+				form.AddField ("pas", password);
 				yield return StartCoroutine (poker.api (
 						"login.php?action=login&usr=" + WWW.EscapeURL (username) + 
-						"&pas=" + WWW.EscapeURL (password) +
 						"&deviceName=" + WWW.EscapeURL (SystemInfo.deviceName) +
 						"&deviceModel=" + WWW.EscapeURL (SystemInfo.deviceModel) + 
 						"&deviceOp=" + WWW.EscapeURL (SystemInfo.operatingSystem)
-				));
+				, form));
 				OnRequestFinished (poker.data);
 		}
 
@@ -324,16 +326,17 @@ public class sceneLogin : MonoBehaviour
 				string country = Application.systemLanguage.ToString ();
 				string language = PlayerPrefs.GetString ("playerLanguage");
 
+				WWWForm form = new WWWForm ();
+				form.AddField ("password", password);
 				yield return StartCoroutine (poker.api (
 						"create.php?action=createplayer&user=" + WWW.EscapeURL (username) +
-						"&password=" + WWW.EscapeURL (password) + 
 						"&language=" + language +
 						"&deviceName=" + WWW.EscapeURL (SystemInfo.deviceName) +
 						"&email=" + WWW.EscapeURL (email) + "&myTime=0&country=" + country + 
 						"&av=avatar1.jpg&facebookId=" + fbId +
 						"&deviceModel=" + WWW.EscapeURL (SystemInfo.deviceModel) + 
 						"&deviceOp=" + WWW.EscapeURL (SystemInfo.operatingSystem)
-				));
+				, form));
 
 				OnRequestFinished (poker.data);
 		}

@@ -31,7 +31,9 @@ public class sceneRegister : MonoBehaviour
         String username = ((UIInput) GameObject.Find("txtCreateUsername").GetComponent(typeof(UIInput))).value;
         String password = ((UIInput) GameObject.Find("txtCreatePassword").GetComponent(typeof(UIInput))).value;
         String email = ((UIInput) GameObject.Find("txtCreateEmail").GetComponent(typeof(UIInput))).value;
-        yield return StartCoroutine_Auto(poker.api(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("create.php?action=register&user=", WWW.EscapeURL(username)), "&password="), WWW.EscapeURL(password)), "&email="), WWW.EscapeURL(email)), "&deviceName="), WWW.EscapeURL(SystemInfo.deviceName)), "&email="), WWW.EscapeURL(email)), "&deviceModel="), WWW.EscapeURL(SystemInfo.deviceModel)), "&deviceOp="), WWW.EscapeURL(SystemInfo.operatingSystem))));
+        WWWForm form = new WWWForm();
+        form.AddField("password", password);
+        yield return StartCoroutine_Auto(poker.api(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("create.php?action=register&user=", WWW.EscapeURL(username)), "&email="), WWW.EscapeURL(email)), "&deviceName="), WWW.EscapeURL(SystemInfo.deviceName)), "&email="), WWW.EscapeURL(email)), "&deviceModel="), WWW.EscapeURL(SystemInfo.deviceModel)), "&deviceOp="), WWW.EscapeURL(SystemInfo.operatingSystem)), form));
         OnRequestFinished(poker.data);
     }
     public void btnCancel()

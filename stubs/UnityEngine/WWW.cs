@@ -1,6 +1,8 @@
-// Stand-in for Unity's WWW: not Unity's code. A real HTTP GET (HttpClient) that a coroutine can
-// wait on; text and error as Unity gives them (error is null on success).
+// Stand-in for Unity's WWW and WWWForm: not Unity's code. A real HTTP GET, or a POST of a form's
+// fields (HttpClient), that a coroutine can wait on; text and error as Unity gives them (error is
+// null on success).
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Threading;
@@ -18,14 +20,20 @@ namespace UnityEngine
 		public WWW(string url)
 		{
 			Interlocked.Increment(ref EngineHost.networkBusy);
-			task = Fetch(url);
+			task = Fetch(url, null);
 		}
 
-		async Task Fetch(string url)
+		public WWW(string url, WWWForm form)
+		{
+			Interlocked.Increment(ref EngineHost.networkBusy);
+			task = Fetch(url, new FormUrlEncodedContent(form.fields));
+		}
+
+		async Task Fetch(string url, HttpContent form)
 		{
 			try
 			{
-				using (HttpResponseMessage response = await client.GetAsync(url))
+				using (HttpResponseMessage response = await (form == null ? client.GetAsync(url) : client.PostAsync(url, form)))
 				{
 					body = await response.Content.ReadAsByteArrayAsync();
 					if (!response.IsSuccessStatusCode) failure = (int)response.StatusCode + " " + response.ReasonPhrase;
@@ -43,5 +51,12 @@ namespace UnityEngine
 
 		/// <summary>Escapes a query value as a URL needs it (spaces become '+').</summary>
 		public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
+	}
+
+	public sealed class WWWForm
+	{
+		internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+
+		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
 	}
 }

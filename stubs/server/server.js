@@ -2,7 +2,7 @@
 // It serves /api2.5/<name>.php?... over HTTP and socket.io on one port of 127.0.0.1 (setting PORT)
 // and keeps its state in memory: accounts, device uid -> player, banks, a few seeded tables with
 // seated robot players (who call what is bet, or check), and leagues. Every answer is worked out
-// from the query and that state.
+// from the query and that state. Passwords come in a POST form's body, never in the query.
 'use strict';
 const http = require('http');
 const { Server } = require('socket.io');
@@ -85,7 +85,7 @@ function checkName(name, password) {
 }
 
 const api = {
-  'login.php'(q) {
+  'login.php'(q, host, form) {
     if (q.action === 'process') {
       const p = current(q);
       return { response: p ? profile(p) : { playerName: 'NOUSER', error: '' } };
@@ -98,27 +98,27 @@ const api = {
       return { response: profile(p) };
     }
     const p = named(q.usr);
-    if (!p || p.robot || p.password !== q.pas) return { response: { playerName: 'NOUSER', error: 'Wrong username or password.' } };
+    if (!p || p.robot || p.password !== form.pas) return { response: { playerName: 'NOUSER', error: 'Wrong username or password.' } };
     devices.set(q.uid, p.name);
     return { response: profile(p) };
   },
 
-  'create.php'(q) {
+  'create.php'(q, host, form) {
     if (q.action === 'register') {
       const p = current(q);
-      const error = p ? checkName(q.user, q.password) : 'Play as a guest first.';
+      const error = p ? checkName(q.user, form.password) : 'Play as a guest first.';
       if (error) return { response: { playerName: 'NA', error } };
       players.delete(p.name.toLowerCase());
-      Object.assign(p, { name: q.user, password: q.password, email: q.email || '', guest: false });
+      Object.assign(p, { name: q.user, password: form.password, email: q.email || '', guest: false });
       players.set(p.name.toLowerCase(), p);
       devices.set(q.uid, p.name);
       return { response: profile(p) };
     }
     let name = q.user;
     if (q.guest === '1') { do name = 'Guest' + Math.floor(1000 + Math.random() * 9000); while (named(name)); }
-    const error = q.guest === '1' ? '' : checkName(name, q.password);
+    const error = q.guest === '1' ? '' : checkName(name, form.password);
     if (error) return { response: { playerName: 'NA', error } };
-    const p = newPlayer(name, { password: q.password || '', email: q.email || '', language: q.language || 'en',
+    const p = newPlayer(name, { password: form.password || '', email: q.email || '', language: q.language || 'en',
       countryName: q.country || '', avatar: q.av || 'avatar1.jpg', facebookId: q.facebookId || '', guest: q.guest === '1' });
     devices.set(q.uid, p.name);
     return { response: profile(p) };
@@ -484,9 +484,13 @@ const server = http.createServer((req, res) => {
   if (/^avatars\/[\w.-]+\.jpg$/.test(name)) { res.writeHead(200, { 'Content-Type': 'image/jpeg' }); return res.end(BLANK_JPG); }
   const handler = api[name];
   if (!url.pathname.startsWith('/api2.5/') || !handler) { res.writeHead(404); return res.end('not found'); }
-  const answer = handler(q, req.headers.host);
-  res.writeHead(200, { 'Content-Type': typeof answer === 'string' ? 'text/plain; charset=utf-8' : 'application/json' });
-  res.end(typeof answer === 'string' ? answer : JSON.stringify(answer));
+  let body = '';
+  req.on('data', chunk => { body += chunk; });
+  req.on('end', () => {
+    const answer = handler(q, req.headers.host, Object.fromEntries(new URLSearchParams(body)));
+    res.writeHead(200, { 'Content-Type': typeof answer === 'string' ? 'text/plain; charset=utf-8' : 'application/json' });
+    res.end(typeof answer === 'string' ? answer : JSON.stringify(answer));
+  });
 });
 
 const io = new Server(server);
