@@ -127,15 +127,14 @@ public class sceneAvatar : MonoBehaviour {
 				csEngineFB.login();
 				yield break;
 			}
+			fbId = PlayerPrefs.GetString("playerFBId");
 		}
 		
 		string loadVocab = PlayerPrefs.GetString("loadVocab");
 		string[] dataArray = loadVocab.Split(char.Parse(","));
 		StartCoroutine_Auto(poker.GetLang(dataArray[UnityEngine.Random.Range(0, dataArray.Length)], "pnlNotify/StaticText"));
 		TweenAlpha.Begin(GameObject.Find("pnlNotify"), 0.3f, 1.0f);
-		// The query values are concatenated without encoding; fbId stays empty unless fbLoggedIn
-		// has set it.
-		yield return StartCoroutine_Auto(poker.api("profile.php?username="+PlayerPrefs.GetString("playerName")+"&avatar="+avatar+"&facebookId="+fbId));
+		yield return StartCoroutine_Auto(poker.api("profile.php?username="+WWW.EscapeURL(PlayerPrefs.GetString("playerName"))+"&avatar="+avatar+"&facebookId="+fbId));
 		// OnResponse ignores the reply and always leaves the scene.
 		OnResponse(poker.data);
 	}
@@ -176,9 +175,10 @@ public class sceneAvatar : MonoBehaviour {
     	WWW www = new WWW(url);
     	yield return www;
     	
-    	// If reading the texture throws, tex stays null and the fallback picture below is used.
+    	// If the download failed or reading the texture throws, tex stays null and the fallback
+    	// picture below is used.
     	try {
-    		tex = www.texture;
+    		if(www.error == null) tex = www.texture;
     	} catch (System.Exception) {
     		Debug.Log("Failed to load image");
     	}

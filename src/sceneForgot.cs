@@ -32,8 +32,7 @@ public class sceneForgot : MonoBehaviour {
 		string email = (GameObject.Find("txtCreateEmail").GetComponent(typeof(UIInput)) as UIInput).value;
 		UnityEngine.Debug.Log(email);
 		
-		// The e-mail is added to the query as typed, without encoding.
-		yield return StartCoroutine_Auto(poker.api("forgot.php?email="+email));
+		yield return StartCoroutine_Auto(poker.api("forgot.php?email="+WWW.EscapeURL(email)));
 		OnRequestFinished(poker.data);
 	}
 	
@@ -46,13 +45,14 @@ public class sceneForgot : MonoBehaviour {
 		
 		// A false or empty response is ignored, and no message is shown.
 		if(RuntimeServices.ToBool(response)) {
-			JsonData getData = JsonMapper.ToObject(response.ToString());      
-			// A reply missing response.error throws on lookup; the exception is swallowed, so
-			// success shows no message either.
+			// A reply that is not JSON or misses response.error asks the user to try again.
 			try {
+				JsonData getData = JsonMapper.ToObject(response.ToString());      
 				UnityEngine.Debug.Log("Login Response Try");
 				StartCoroutine_Auto(poker.GetLang(getData["response"]["error"].ToString(), "lblNotify"));
-			} catch (Exception) {}
+			} catch (Exception) {
+				StartCoroutine_Auto(poker.GetLang("Please try again.", "lblNotify"));
+			}
 		}	
 	}
 }

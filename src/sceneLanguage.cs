@@ -40,10 +40,12 @@ public class sceneLanguage : MonoBehaviour {
 		UIEventListener.Get(GameObject.Find("btnNO")).onClick = delegate { setNO(); };
 		UIEventListener.Get(GameObject.Find("btnHI")).onClick = delegate { setHI(); };
 		UIEventListener.Get(GameObject.Find("btnZH")).onClick = delegate { setZH(); };
-		// On first launch there is no profile to return to, so the back button is hidden; its
-		// click handler stays attached.
-		if(!PlayerPrefs.HasKey("playerLanguage"))
+		// On first launch there is no profile to return to, so the back button is hidden and
+		// switched off.
+		if(!PlayerPrefs.HasKey("playerLanguage")) {
 		GameObject.Find("btnBack").GetComponent<UISprite>().alpha = 0;
+		NGUITools.SetActive(GameObject.Find("btnBack"), false);
+		}
 		// Waits for poker.ApplyLang before Start finishes.
 		yield return StartCoroutine(poker.ApplyLang());
 	}
@@ -122,7 +124,7 @@ public class sceneLanguage : MonoBehaviour {
 			TweenAlpha.Begin ( GameObject.Find("pnlNotify") , 0.3f , 1 );
 			// Nothing is written to PlayerPrefs before the server answers, so a failed request
 			// leaves the old language in place.
-			yield return StartCoroutine(poker.api("profile.php?username=" + PlayerPrefs.GetString("playerName") + "&language=" + lang + ""));
+			yield return StartCoroutine(poker.api("profile.php?username=" + WWW.EscapeURL(PlayerPrefs.GetString("playerName")) + "&language=" + lang + ""));
 			OnResponse(poker.data);
 		} else {
 			PlayerPrefs.SetString("playerLanguage",language);
@@ -134,19 +136,19 @@ public class sceneLanguage : MonoBehaviour {
 	public virtual void OnResponse(object response) {
 		// A null or empty response is ignored and the scene stays open.
 		if(response != null && response.ToString().Length > 0) {
-			var jd = JsonMapper.ToObject(response.ToString());
-			// If parsing or the "response"/"loadVocab" lookup throws, the exception is swallowed;
-			// the three language keys may already be saved, but loadVocab is not and the scene
-			// does not change.
+			// If parsing or the "response"/"loadVocab" lookup throws, nothing is saved, the scene
+			// does not change and the notice asks the user to try again.
 			try {
+				var jd = JsonMapper.ToObject(response.ToString());
+				PlayerPrefs.SetString("loadVocab",(string) jd["response"]["loadVocab"].ToString());
 				PlayerPrefs.SetString("playerLanguage",language);
 				PlayerPrefs.SetString("playerLanguageIcon",languageIcon);
 				PlayerPrefs.SetString("playerLanguageTitle",languageTitle);
-				PlayerPrefs.SetString("loadVocab",(string) jd["response"]["loadVocab"].ToString());
 				// Navigates only after loadVocab is stored, so the Profile scene starts with the
 				// new vocabulary.
 				btnBack();
 			} catch(System.Exception) {
+				StartCoroutine(poker.GetLang("Please try again.", "pnlNotify/StaticText"));
 			}
 		}
 	}

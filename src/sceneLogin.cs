@@ -117,6 +117,7 @@ public class sceneLogin : MonoBehaviour
 				fbUsernameFull = theFbUsername;
 
 				fbId = theFbId;
+				PlayerPrefs.SetString ("playerFBId", theFbId);
 				string compactUsername = theFbUsername.Replace (" ", String.Empty);
 				fbUsername = compactUsername.Substring (0, Math.Min (7, compactUsername.Length));
 				fbEmail = theFbEmail;
@@ -138,7 +139,7 @@ public class sceneLogin : MonoBehaviour
 				WWWForm form = new WWWForm ();
 				form.AddField ("pas", fbId);
 				yield return StartCoroutine (poker.api (
-						"login.php?action=login&usr=" + fbUsername + 
+						"login.php?action=login&usr=" + WWW.EscapeURL (fbUsername) + 
 						"&facebookId=" + fbId +
 						"&deviceName=" + WWW.EscapeURL (SystemInfo.deviceName) +
 						"&deviceModel=" + WWW.EscapeURL (SystemInfo.deviceModel) + 
@@ -291,13 +292,14 @@ public class sceneLogin : MonoBehaviour
 
 				if (RuntimeServices.ToBool (response)) {
 
-						JsonData jsonObject = JsonMapper.ToObject (response.ToString ());
 						try {
+								JsonData jsonObject = JsonMapper.ToObject (response.ToString ());
 								Debug.Log ("Login Response Try");
 								StartCoroutine (poker.GetLang (jsonObject ["response"] ["error"].ToString (), "lblForgot"));
 						} catch (Exception) {
 				
 								//*** Error in result
+								StartCoroutine (poker.GetLang ("Please try again.", "lblForgot"));
 
 						}
 				}
@@ -377,8 +379,8 @@ public class sceneLogin : MonoBehaviour
 
 				if (RuntimeServices.ToBool (response)) {
 
-						JsonData jsonObject = JsonMapper.ToObject (response.ToString ());
 						try {
+								JsonData jsonObject = JsonMapper.ToObject (response.ToString ());
 								Debug.Log ("Login Response Try");
 
 								if (jsonObject ["response"] ["playerName"].ToString () == "NA") {

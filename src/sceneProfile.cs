@@ -41,7 +41,7 @@ public class sceneProfile : MonoBehaviour
     }
     public IEnumerator getUser()
     {
-        yield return StartCoroutine_Auto(poker.api(RuntimeServices.op_Addition("profile.php?username=", PlayerPrefs.GetString("playerProfile"))));
+        yield return StartCoroutine_Auto(poker.api(RuntimeServices.op_Addition("profile.php?username=", WWW.EscapeURL(PlayerPrefs.GetString("playerProfile")))));
         OnResponse(poker.data);
     }
     public void OnResponse(object response)
@@ -103,7 +103,7 @@ public class sceneProfile : MonoBehaviour
     public IEnumerator Logout()
     {
         csEngineFB.logout();
-        yield return StartCoroutine_Auto(poker.api(RuntimeServices.op_Addition(RuntimeServices.op_Addition("login.php?&usr=", PlayerPrefs.GetString("playerName")), "&action=logout")));
+        yield return StartCoroutine_Auto(poker.api(RuntimeServices.op_Addition(RuntimeServices.op_Addition("login.php?&usr=", WWW.EscapeURL(PlayerPrefs.GetString("playerName"))), "&action=logout")));
         Application.LoadLevel("Login");
     }
     public void btnPicture()
@@ -135,7 +135,10 @@ public class sceneProfile : MonoBehaviour
 
         try
         {
-            tex = www.texture;
+            if (www.error == null)
+            {
+                tex = www.texture;
+            }
         }
         catch (Exception)
         {
