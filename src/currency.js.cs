@@ -16,7 +16,6 @@ public class sceneWelcome : MonoBehaviour {
     public virtual void Start() {
         poker = new Poker();
         poker.Init();
-        StartCoroutine( poker.GetLang("CANCEL", "btnNotifyBack/StaticText") );
         UIEventListener.Get(GameObject.Find("btnRetry")).onClick = go => btnRetry();
 
         PlayerPrefs.SetString("server", System.Environment.GetEnvironmentVariable("POKER_SERVER") ?? "https://cardgame.example/api2.5/");
@@ -49,6 +48,8 @@ public class sceneWelcome : MonoBehaviour {
             if (Application.systemLanguage == SystemLanguage.Thai) 
                 PlayerPrefs.SetString("playerLanguage", "th");
         }
+        // Asked once the server address, key and language are stored.
+        StartCoroutine( poker.GetLang("CANCEL", "btnNotifyBack/StaticText") );
 
 
 

@@ -334,11 +334,13 @@ public class sceneHilo : MonoBehaviour
 			{
 				Debug.Log(Boo.Lang.Runtime.RuntimeServices.op_Addition("Err ", err.Message));
 				Debug.Log(response.ToString());
+				isLoading = false;
 			}
 		}
 		else
 		{
 			Debug.Log("No data");
+			isLoading = false;
 		}
 	}
 	public virtual IEnumerator checkWin()

@@ -169,7 +169,7 @@ public class sceneHome : MonoBehaviour {
     //***********************************
     public IEnumerator getUser() {
 
-        yield return StartCoroutine(poker.api("profile.php?username=" + PlayerPrefs.GetString("playerName")));
+        yield return StartCoroutine(poker.api("profile.php?username=" + WWW.EscapeURL(PlayerPrefs.GetString("playerName"))));
         OnResponse(poker.data);
 
     }
@@ -212,7 +212,7 @@ public class sceneHome : MonoBehaviour {
         yield return www;
 
         try {
-            tex = www.texture;
+            if (www.error == null) tex = www.texture;
         } catch (System.Exception) {
             Debug.Log("Failed to load image");
         }
@@ -378,7 +378,7 @@ public class sceneHome : MonoBehaviour {
         csEngineFB.logout();
 
         yield return StartCoroutine(poker.api(
-            "login.php?&usr="+PlayerPrefs.GetString("playerName")+"&action=logout"
+            "login.php?&usr="+WWW.EscapeURL(PlayerPrefs.GetString("playerName"))+"&action=logout"
             ));
         Application.LoadLevel("Login");
 
@@ -450,10 +450,9 @@ public class sceneHome : MonoBehaviour {
 
             Debug.Log(response.ToString());
 
-            JsonData jsonData = JsonMapper.ToObject(response.ToString());
-
             try {
 
+                JsonData jsonData = JsonMapper.ToObject(response.ToString());
                 if (jsonData["response"]["gameID"].ToString()!=string.Empty) { 
 
                     PlayerPrefs.SetString("gameID", jsonData["response"]["gameID"].ToString());                
@@ -476,6 +475,7 @@ public class sceneHome : MonoBehaviour {
 
                 Debug.Log("Err " + e.Message);
                 Debug.Log(response.ToString());
+                TweenAlpha.Begin(GameObject.Find("pnlNotify"), (float)0.5f, (float)0);
 
             }
 
@@ -565,10 +565,9 @@ public class sceneHome : MonoBehaviour {
         if (response != null && response.ToString() != string.Empty) { 
 
             Debug.Log(response.ToString());
-            JsonData jsonData = JsonMapper.ToObject(response.ToString());
-
             try {
 
+                JsonData jsonData = JsonMapper.ToObject(response.ToString());
                 PlayerPrefs.SetString("playerName", jsonData["response"]["playerName"].ToString());
                 PlayerPrefs.SetString("playerBank", jsonData["response"]["playerBank"].ToString());
                 PlayerPrefs.SetString("playerBankAmount", jsonData["response"]["playerBankAmount"].ToString());
@@ -591,6 +590,7 @@ public class sceneHome : MonoBehaviour {
 
             } catch (Exception) {
 
+                TweenAlpha.Begin(GameObject.Find("pnlNotify"), (float)0.3f, (float)0);
 
             }
 

@@ -320,7 +320,7 @@ public class sceneHomeLeague : MonoBehaviour
   public IEnumerator Logout ()
   {
     csEngineFB.logout();
-    yield return StartCoroutine(poker.api ("login.php?&usr=" + PlayerPrefs.GetString ("playerName") + "&action=logout"));
+    yield return StartCoroutine(poker.api ("login.php?&usr=" + WWW.EscapeURL (PlayerPrefs.GetString ("playerName")) + "&action=logout"));
     Application.LoadLevel ("Login");
   }
 
@@ -366,8 +366,8 @@ public class sceneHomeLeague : MonoBehaviour
   {
     if (response != null && response.ToString () != string.Empty) {
       Debug.Log (response.ToString ());
-      JsonData json = JsonMapper.ToObject (response.ToString ());
       try {
+        JsonData json = JsonMapper.ToObject (response.ToString ());
         if (json["response"]["gameID"].ToString () != string.Empty) {
           PlayerPrefs.SetString ("gameID", json ["response"] ["gameID"].ToString ());
           PlayerPrefs.SetString ("tabletype", json ["response"] ["tabletype"].ToString ());
@@ -381,6 +381,7 @@ public class sceneHomeLeague : MonoBehaviour
       } catch (Exception ex) {
         Debug.Log ("Err " + ex.Message);
         Debug.Log (response.ToString ());
+        TweenAlpha.Begin (GameObject.Find ("pnlNotify"), 0.5f, 0f);
       }
     } else {
       GameObject.Find ("pnlNotify/StaticText").GetComponent<UILabel> ().text = "hmm...";
@@ -530,7 +531,7 @@ public class sceneHomeLeague : MonoBehaviour
   
 
   public IEnumerator getUser() {
-    yield return StartCoroutine(poker.api("profile.php?username=" + PlayerPrefs.GetString("playerName")));
+    yield return StartCoroutine(poker.api("profile.php?username=" + WWW.EscapeURL(PlayerPrefs.GetString("playerName"))));
     OnResponse(poker.data);
   }
   
@@ -538,8 +539,8 @@ public class sceneHomeLeague : MonoBehaviour
   {
     if (response != null && response.ToString () != string.Empty) {
       Debug.Log (response.ToString ());
-      JsonData json = JsonMapper.ToObject (response.ToString());
       try {
+        JsonData json = JsonMapper.ToObject (response.ToString());
         PlayerPrefs.SetString("playerName", json["response"]["playerName"].ToString());
         PlayerPrefs.SetString("playerBank", json["response"]["playerBank"].ToString());
         PlayerPrefs.SetString("playerBankAmount", json["response"]["playerBankAmount"].ToString());
@@ -558,7 +559,7 @@ public class sceneHomeLeague : MonoBehaviour
         showInfoPanel((vLeagues as UnityEngine.GameObject));
         
       } catch (Exception ex) {
-        
+        TweenAlpha.Begin (GameObject.Find ("pnlNotify"), 0.3f, 0f);
       }
     }    
       
@@ -627,7 +628,7 @@ public class sceneHomeLeague : MonoBehaviour
     if (val == string.Empty) {
       return 0;
     } else {
-      return float.Parse(val);
+      return float.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
     }
   }
   

@@ -180,9 +180,9 @@ public class sceneLeagues : MonoBehaviour
 		if (RuntimeServices.ToBool(response))
 		{
 			Debug.Log(response.ToString());
-			JsonData jsonData = JsonMapper.ToObject(response.ToString());
 			try
 			{
+				JsonData jsonData = JsonMapper.ToObject(response.ToString());
 				if (jsonData["response"]["gameID"].ToString() == string.Empty)
 				{
 					base.StartCoroutine_Auto(this.Alert(jsonData["response"]["message"].ToString()));
@@ -201,6 +201,7 @@ public class sceneLeagues : MonoBehaviour
 			{
 				Debug.Log("Err " + ex.Message);
 				Debug.Log(response.ToString());
+				TweenAlpha.Begin(GameObject.Find("pnlNotify"), 0.5f, System.Convert.ToSingle(0));
 			}
 		}
 		else

@@ -143,8 +143,8 @@ public class sceneLobby : MonoBehaviour
 		
 		if (response != null && response.ToString() != string.Empty)
 		{
-			JsonData jd = JsonMapper.ToObject(response.ToString());
 			try{
+				JsonData jd = JsonMapper.ToObject(response.ToString());
 				foreach(JsonData i in jd["response"])
 				{
 					Debug.Log(i.ToString());
@@ -185,8 +185,8 @@ public class sceneLobby : MonoBehaviour
 	{
 		if (response != null && response.ToString() != string.Empty) {
 			Debug.Log (response.ToString ());
-			JsonData jd = JsonMapper.ToObject(response.ToString());
 			try{
+				JsonData jd = JsonMapper.ToObject(response.ToString());
 				if (jd["response"]["gameID"].ToString() != string.Empty)
 				{
 					PlayerPrefs.SetString ("gameID", jd["response"]["gameID"].ToString());
@@ -203,6 +203,7 @@ public class sceneLobby : MonoBehaviour
 			{
 				Debug.Log ("Err "+e.Message);
 				Debug.Log(response.ToString());
+				TweenAlpha.Begin(GameObject.Find("pnlNotify"), 0.5f, 0);
 			}
 		} else {
 			((UILabel)GameObject.Find("pnlNotify/StaticText").GetComponent(typeof(UILabel))).text = "hmm...";
@@ -214,7 +215,7 @@ public class sceneLobby : MonoBehaviour
 	public virtual float strToFloat(string val)
 	{
 		if (val != string.Empty)
-			return float.Parse (val);
+			return float.Parse (val, System.Globalization.CultureInfo.InvariantCulture);
 		else
 			return 0;
 	}

@@ -6,14 +6,14 @@ using LitJson;
 public partial class scenePoker : MonoBehaviour {
 	/// <summary>
 	/// Applies one server status snapshot to the table screen, then always schedules the next sync.
-	/// The snapshot is ignored when its game ID is "0" or its time is older than the last one
-	/// applied.
+	/// The snapshot is ignored when it is null, its game ID is "0" or its time is older than the
+	/// last one applied.
 	/// </summary>
 	public virtual void pollServerResponse (object response) {
 		JsonData rx = null;
 
-		// A null response skips all updates, but the hand-rank code below still reads rx, so a
-		// null response throws there instead of reaching syncServer.
+		// A null response skips all updates and the hand-rank code below, and only schedules the
+		// next sync.
 		if (response != null){
 			rx = JsonMapper.ToObject (response.ToString ());
 
@@ -24,9 +24,9 @@ public partial class scenePoker : MonoBehaviour {
 
 				if (rx ["response"] ["gameID"].ToString() != "0") {
 					// Drops any snapshot whose time is earlier than the newest one applied, so
-					// out-of-order replies cannot roll the screen back. An equal time is still
-					// applied.
-					if ( serverTime > strToInt(rx["response"]["time"].ToString()) ) return;
+					// out-of-order replies cannot roll the screen back; the next sync is still
+					// scheduled. An equal time is still applied.
+					if ( serverTime > strToInt(rx["response"]["time"].ToString()) ) { StartCoroutine (syncServer ()); return; }
 					serverTime = strToInt(rx["response"]["time"].ToString());
 					( GameObject.Find ("lblTableName").GetComponent("UILabel") as UILabel ).text = 	rx["response"]["tablename"].ToString();
 					shift = strToInt(rx ["response"] ["shift"].ToString());
@@ -481,6 +481,7 @@ public partial class scenePoker : MonoBehaviour {
 				unbindSocket();
 			}      
 		}
+		if (rx == null) { StartCoroutine (syncServer ()); return; }
 		// The hand rank is hidden when there are no hole cards or no flop. Seated players get a
 		// fade; spectators get an instant hide.
 		if (rx ["response"] ["cards4a"].ToString() == string.Empty || cleanCard (rx ["response"] ["tablecards0"].ToString()) == string.Empty) {
@@ -509,7 +510,7 @@ public partial class scenePoker : MonoBehaviour {
 			playerActive = -1;
 			timeLastAction = 0;
 		}		
-		// The next sync is always scheduled, including after an error or a stale snapshot.
+		// The next sync is always scheduled, including after an error.
 		StartCoroutine (syncServer ());		
 	}
 }

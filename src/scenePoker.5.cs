@@ -123,7 +123,7 @@ public partial class scenePoker : MonoBehaviour {
                 }
             }
             ((UIPanel)GameObject.Find("pnlControls/pnlWaiting").GetComponent(typeof(UIPanel))).alpha = 1;
-        } else if(hand<=5 && hand>=10) {
+        } else if(hand<5 || hand>10) {
             ((UIPanel)GameObject.Find("pnlControls/pnlWaiting").GetComponent(typeof(UIPanel))).alpha = 0f;
         }
 	}
@@ -207,7 +207,7 @@ public partial class scenePoker : MonoBehaviour {
 
 	public virtual IEnumerator  loadAvatar (GameObject pnlPlayer, string avatar) {
         Texture2D tex = default(Texture2D);
-        ((UITexture)GameObject.Find("imgAvatar").GetComponent(typeof(UITexture))).mainTexture = (Texture2D)Resources.Load("fail_pic", typeof(Texture2D));
+        ((UITexture)GameObject.Find(pnlPlayer.name + "/imgAvatar").GetComponent(typeof(UITexture))).mainTexture = (Texture2D)Resources.Load("fail_pic", typeof(Texture2D));
         string url = string.Empty;
 
         // Names containing ".jpg" after the first character are loaded from the game server's
@@ -219,10 +219,10 @@ public partial class scenePoker : MonoBehaviour {
         }
 		WWW www = new WWW(url);
         yield return www;
-        // Reading the texture can fail, for example after a failed download. tex then stays null
-        // and the error is only logged.
+        // After a failed download, or when reading the texture fails, tex stays null; a read
+        // error is only logged.
         try {
-            tex = www.texture;
+            if (www.error == null) tex = www.texture;
         } catch (Exception) {
             Debug.Log ("Failed to load image");
         }
@@ -238,10 +238,10 @@ public partial class scenePoker : MonoBehaviour {
             if(tex != null) {
                 material.mainTexture = tex;
             } else {
-                ((UITexture)GameObject.Find("imgAvatar").GetComponent(typeof(UITexture))).mainTexture = (Texture2D)Resources.Load("fail_pic", typeof(Texture2D));
+                ((UITexture)GameObject.Find(pnlPlayer.name + "/imgAvatar").GetComponent(typeof(UITexture))).mainTexture = (Texture2D)Resources.Load("fail_pic", typeof(Texture2D));
             }
             if(avatar==string.Empty) {
-                ((UITexture)GameObject.Find("imgAvatar").GetComponent(typeof(UITexture))).mainTexture = (Texture2D)Resources.Load("fail_pic", typeof(Texture2D));
+                ((UITexture)GameObject.Find(pnlPlayer.name + "/imgAvatar").GetComponent(typeof(UITexture))).mainTexture = (Texture2D)Resources.Load("fail_pic", typeof(Texture2D));
             }
             // The avatar_mask texture is bound to the shader's _Mask property to shape the avatar.
             material.SetTexture("_Mask", mask);

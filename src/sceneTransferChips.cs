@@ -48,7 +48,7 @@ public class sceneTransferChips : MonoBehaviour
         }
         else
         {
-            yield return StartCoroutine_Auto(poker.api(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("profile.php?username=", PlayerPrefs.GetString("playerName")), "&transfer="), transfer), "&amount="), amount)));
+            yield return StartCoroutine_Auto(poker.api(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("profile.php?username=", WWW.EscapeURL(PlayerPrefs.GetString("playerName"))), "&transfer="), WWW.EscapeURL(transfer)), "&amount="), WWW.EscapeURL(amount))));
             OnRequestFinished(poker.data);
         }
     }
@@ -64,7 +64,16 @@ public class sceneTransferChips : MonoBehaviour
             LitJson.JsonData jsonObject = LitJson.JsonMapper.ToObject(response.ToString());
             try
             {
-                Application.LoadLevel(PlayerPrefs.GetString("lastlevel"));
+                // A refused transfer (an unknown player, too many chips) shows the server's error.
+                String error = jsonObject["response"]["error"].ToString();
+                if (error != String.Empty)
+                {
+                    StartCoroutine_Auto(poker.GetLang(error, "lblNotify"));
+                }
+                else
+                {
+                    Application.LoadLevel(PlayerPrefs.GetString("lastlevel"));
+                }
             }
             catch (Exception)
             {

@@ -1,3 +1,4 @@
+using System.Globalization;
 using Soomla.Store;
 using UnityEngine;
 using Xunit;
@@ -167,9 +168,13 @@ public class MenuTests : GameTest
 		Assert.True(GameObject.Find("vBuyChips").activeSelf);
 		Click("btnCloseBuyChips");
 		Assert.False(GameObject.Find("vBuyChips").activeSelf);
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		Click("uiTable/uiRow[2]");
+		CultureInfo.CurrentCulture = culture;
 		Until(() => EngineHost.Level == "Poker", "the table");
 		Assert.Equal("102", PlayerPrefs.GetString("gameID"));
+		Assert.Equal(0.5f, PlayerPrefs.GetFloat("socketSpeed"));
 		Load("Lobby");
 		Click("btnBack");
 		Assert.Equal("Home", EngineHost.Level);

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using LitJson;
 using UnityEngine;
@@ -65,6 +66,7 @@ public class PokerTests : GameTest
 		Assert.Equal(4, Table.myPos);
 		Assert.True(Get<UIButton>("btnChat").isEnabled);
 		Until(() => Text("lblStatus") != "" && Text("btnSit4/pnlPlayer4/lblBank") == Table.CurrencyFormat(Table.mypot), "the stack drawn");
+		Assert.DoesNotContain(Enumerable.Range(0, 9), i => Get<UITexture>("btnSit" + i + "/pnlPlayer" + i + "/imgAvatar").mainTexture?.name == "fail_pic");
 	}
 
 	[Fact]
@@ -99,6 +101,12 @@ public class PokerTests : GameTest
 		OpenTable();
 		JsonData snapshot = Snapshot();
 		snapshot["response"]["tablename"] = "Crafted";
+		snapshot["response"]["time"] = (DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3).ToString();
+		Feed(snapshot);
+		Table.pollServerResponse(null);
+		Until(() => Text("lblTableName") == "Lucky Seven", "snapshots drawn again after stale and null ones");
+		Assert.Equal(0, Table.errorRetry);
+		snapshot["response"]["time"] = "2000000000";
 		snapshot["response"]["p2chat"] = "hello";
 		Feed(snapshot);
 		Assert.Equal("Crafted", Text("lblTableName"));

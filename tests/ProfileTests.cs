@@ -87,6 +87,10 @@ public class ProfileTests : GameTest
 		Click("btnSend");
 		Assert.Equal("You cannot transfer less than $100,000 chips.", Text("lblNotify"));
 		Type("txtAmount", "100000");
+		Type("txtUsername", "nobody here");
+		Click("btnSend");
+		Assert.Equal("No player named nobody here.", Text("lblNotify"));
+		Type("txtUsername", to);
 		Click("btnSend");
 		Assert.Equal("Home", EngineHost.Level);
 		Assert.Equal("150,000 chips", Text("lblBuyChips"));
