@@ -152,7 +152,7 @@ const api = {
     return { response: { playerBank: p.bank.toLocaleString('en-US'), playerBankAmount: String(p.bank) } };
   },
 
-  'translate.php'(q) { return '[' + q.tl + '] ' + q.t; },
+  'translate.php'(q) { return q.tl ? '[' + q.tl + '] ' + q.t : q.t; },
 
   // ---- Menus -----------------------------------------------------------------------------
 
