@@ -43,8 +43,8 @@ public class sceneLanguage : MonoBehaviour {
 		// On first launch there is no profile to return to, so the back button is hidden and
 		// switched off.
 		if(!PlayerPrefs.HasKey("playerLanguage")) {
-		GameObject.Find("btnBack").GetComponent<UISprite>().alpha = 0;
-		NGUITools.SetActive(GameObject.Find("btnBack"), false);
+			GameObject.Find("btnBack").GetComponent<UISprite>().alpha = 0;
+			NGUITools.SetActive(GameObject.Find("btnBack"), false);
 		}
 		// Waits for poker.ApplyLang before Start finishes.
 		yield return StartCoroutine(poker.ApplyLang());

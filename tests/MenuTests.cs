@@ -170,8 +170,8 @@ public class MenuTests : GameTest
 		Assert.False(GameObject.Find("vBuyChips").activeSelf);
 		CultureInfo culture = CultureInfo.CurrentCulture;
 		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-		Click("uiTable/uiRow[2]");
-		CultureInfo.CurrentCulture = culture;
+		try { Click("uiTable/uiRow[2]"); }
+		finally { CultureInfo.CurrentCulture = culture; }
 		Until(() => EngineHost.Level == "Poker", "the table");
 		Assert.Equal("102", PlayerPrefs.GetString("gameID"));
 		Assert.Equal(0.5f, PlayerPrefs.GetFloat("socketSpeed"));
